@@ -17,6 +17,7 @@ class Game
     public static PaddleController paddle => controller.livePaddle;
     public static List<BallController> balls => Get<List<BallController>>(controller, "balls");
     public static List<BlockController> blocks => Get<List<BlockController>>(controller, "blocks");
+    public static List<ShotController> shots => Get<List<ShotController>>(controller, "shots");
     public static List<PowerupController> powerups => Get<List<PowerupController>>(controller, "powerups");
     public static PowerupSpec Spec(PowerupType type) => controller.powerupSpecs.First(s => s.type == type);
 
