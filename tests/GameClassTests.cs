@@ -53,7 +53,7 @@ public class GameClassTests
         var before = Game.balls.Select(b => b.transform.position).ToList();
         game.Step("");
         Assert.All(Game.balls.Zip(before), pair => Assert.NotEqual(pair.Second, pair.First.transform.position));
-        Assert.Equal(3, Game.balls.Select(b => Game.Get<Vector2>(b, "direction").ToString()).Distinct().Count());
+        Assert.Equal(3, Game.balls.Select(b => System.Math.Round(Game.Get<Vector2>(b, "direction").x, 3)).Distinct().Count());
     }
 
     [Fact]

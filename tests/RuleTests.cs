@@ -45,6 +45,7 @@ public class RuleTests
         game.Step("");
         Assert.DoesNotContain(PowerupType.shoot, Drops(game, 100));
 
+        Game.controller.movementEnabled = false;
         Game.balls[0].Split(2);
         game.Step("");
         Game.balls.ForEach(ball => ball.shouldMove = false);

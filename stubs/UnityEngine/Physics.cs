@@ -64,7 +64,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Vector2 point;
-        public Collider2D collider;
     }
 
     public static class Physics2D
@@ -91,18 +90,18 @@ namespace UnityEngine
 
             overlaps.RemoveWhere(pair => pair.Item1.destroyed || pair.Item2.destroyed);
             var colliders = Engine.components.OfType<Collider2D>().Where(c => !c.destroyed && c.gameObject.activeInHierarchy).ToList();
+            var bodies = colliders.Select(c => c.body).ToList();
             for (int i = 0; i < colliders.Count; i++)
             {
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
-                    Touch(colliders[i], colliders[j], joints);
+                    Touch(colliders[i], colliders[j], bodies[i], bodies[j], joints);
                 }
             }
         }
 
-        static void Touch(Collider2D a, Collider2D b, List<FixedJoint2D> joints)
+        static void Touch(Collider2D a, Collider2D b, Rigidbody2D bodyA, Rigidbody2D bodyB, List<FixedJoint2D> joints)
         {
-            Rigidbody2D bodyA = a.body, bodyB = b.body;
             bool trigger = a.isTrigger || b.isTrigger;
             bool dynamic = bodyA && bodyA.isDynamic || bodyB && bodyB.isDynamic;
             if (!bodyA && !bodyB || !trigger && !dynamic || a.gameObject == b.gameObject)
@@ -166,7 +165,7 @@ namespace UnityEngine
                 if (t.HasValue && t.Value <= nearest)
                 {
                     nearest = t.Value;
-                    hit = new RaycastHit2D { point = origin + direction.normalized * t.Value, collider = collider };
+                    hit = new RaycastHit2D { point = origin + direction.normalized * t.Value };
                 }
             }
             return hit;
