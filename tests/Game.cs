@@ -13,6 +13,14 @@ class Game
 
     public string Step(string line) => host.Step(line);
 
+    /// <summary>Repeats the step until the UI shows the text, at most that many times; gives the last line.</summary>
+    public string StepUntil(string step, string text, int most)
+    {
+        string line = "";
+        for (int i = 0; i < most && !line.Contains(text); i++) line = Step(step);
+        return line;
+    }
+
     public static GameController controller => GameController.instance;
     public static PaddleController paddle => controller.livePaddle;
     public static List<BallController> balls => Get<List<BallController>>(controller, "balls");

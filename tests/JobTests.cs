@@ -88,7 +88,7 @@ public class JobTests
         Assert.Contains("+1 | Lives 3 | Score 1", line);
         Assert.True(Game.Sounding("BlockDestroySynth"));
         Assert.Equal(54, Game.blocks.Count);
-        for (int step = 0; step < 60 && !line.Contains("+3 "); step++) line = game.Step("0.1");
+        line = game.StepUntil("0.1", "+3 ", 60);
         Assert.Contains("Score 6", line);
         game.Step("");
         Assert.Equal(1, Game.controller.difficulty.index);
@@ -100,9 +100,7 @@ public class JobTests
     static string Catch(Game game, PowerupType type)
     {
         Game.Drop(type);
-        string line = "";
-        for (int frame = 0; frame < 20 && !line.Contains(type.ToString()); frame++) line = game.Step("");
-        return line;
+        return game.StepUntil("", type.ToString(), 20);
     }
 
     [Fact]
@@ -143,9 +141,7 @@ public class JobTests
         Game.controller.testPowerupSpec = Game.Spec(PowerupType.life);
         game.Start();
         game.Step("Mouse0");
-        string line = "";
-        for (int step = 0; step < 400 && !line.Contains("life"); step++) line = game.Step("0.1");
-        Assert.Contains("life | +100 | Lives 4", line);
+        Assert.Contains("life | +100 | Lives 4", game.StepUntil("0.1", "life", 400));
     }
 
     [Fact]
@@ -155,8 +151,7 @@ public class JobTests
         Game.controller.testPowerupSpec = Game.Spec(PowerupType.none);
         game.Start();
         game.Step("Mouse0");
-        string line = "";
-        for (int frame = 0; frame < 200 && !line.Contains("Lives 2"); frame++) line = game.Step("RightArrow");
+        game.StepUntil("RightArrow", "Lives 2", 200);
         Assert.Null(Game.paddle);
         Assert.True(Game.Sounding("ReloadSynth"));
         game.Step("1");

@@ -157,24 +157,29 @@ namespace UnityEngine
         /// <summary>The nearest bounds on the mask's layers that the ray meets.</summary>
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
-            var hit = new RaycastHit2D();
-            float nearest = distance;
-            foreach (var collider in Engine.components.OfType<Collider2D>().Where(c => !c.destroyed && c.gameObject.activeInHierarchy && (layerMask & 1 << c.gameObject.layer) != 0))
-            {
-                float? t = Slab.Enter(origin, direction.normalized, collider.bounds);
-                if (t.HasValue && t.Value <= nearest)
-                {
-                    nearest = t.Value;
-                    hit = new RaycastHit2D { point = origin + direction.normalized * t.Value };
-                }
-            }
-            return hit;
+            float? t = Slab.Nearest<Collider2D>(origin, direction, distance, layerMask, c => c.bounds);
+            return t.HasValue ? new RaycastHit2D { point = origin + direction.normalized * t.Value } : new RaycastHit2D();
         }
     }
 
     /// <summary>Slab test of a ray against axis-aligned bounds: the distance at which it enters, if any.</summary>
     static class Slab
     {
+        /// <summary>The distance to the nearest bounds on the mask's layers that the ray meets, if any.</summary>
+        internal static float? Nearest<T>(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, Func<T, Bounds> bounds) where T : Component
+        {
+            float? nearest = null;
+            foreach (var collider in Engine.components.OfType<T>().Where(c => !c.destroyed && c.gameObject.activeInHierarchy && (layerMask & 1 << c.gameObject.layer) != 0))
+            {
+                float? t = Enter(origin, direction.normalized, bounds(collider));
+                if (t.HasValue && t.Value <= (nearest ?? maxDistance))
+                {
+                    nearest = t;
+                }
+            }
+            return nearest;
+        }
+
         internal static float? Enter(Vector3 origin, Vector3 direction, Bounds bounds)
         {
             float enter = 0f, exit = float.PositiveInfinity;
@@ -211,20 +216,9 @@ namespace UnityEngine
     {
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
-            hitInfo = new RaycastHit();
-            float nearest = maxDistance;
-            bool found = false;
-            foreach (var box in Engine.components.OfType<BoxCollider>().Where(c => !c.destroyed && c.gameObject.activeInHierarchy && (layerMask & 1 << c.gameObject.layer) != 0))
-            {
-                float? t = Slab.Enter(origin, direction.normalized, new Bounds(box.transform.position, box.size));
-                if (t.HasValue && t.Value <= nearest)
-                {
-                    nearest = t.Value;
-                    hitInfo.point = origin + direction.normalized * t.Value;
-                    found = true;
-                }
-            }
-            return found;
+            float? t = Slab.Nearest<BoxCollider>(origin, direction, maxDistance, layerMask, box => new Bounds(box.transform.position, box.size));
+            hitInfo = new RaycastHit { point = t.HasValue ? origin + direction.normalized * t.Value : Vector3.zero };
+            return t.HasValue;
         }
     }
 
