@@ -97,8 +97,8 @@ public class AdditiveSynth : Synthesizer
         double timePlayed = timeSincePlay;
 
         // The quadratic increments add up to exactly 1 over duration, so quadPhase climbs from 0
-        // to 1 and (1 - quadPhase) fades the output to silence.
-        quadIncrement = GetQuadIncrement(duration, timePlayed);
+        // to 1 and (1 - quadPhase) fades the output to silence, where it stays.
+        quadIncrement = timePlayed < duration ? GetQuadIncrement(duration, timePlayed) : 0;
         quadPhase += quadIncrement;
 
         phaseLFO += incrementLFO;

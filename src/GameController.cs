@@ -476,8 +476,10 @@ public class GameController : MonoBehaviour
                         }
                         validPowerupIndices.Add(i); // if not invalidated yet, add it to the valids
                     }
-                    // If every spec was filtered out this range is empty and indexing the list
-                    // would fail.
+                    // If every spec was filtered out there is nothing to drop.
+                    if(validPowerupIndices.Count == 0){
+                        return null;
+                    }
                     int index = Random.Range(0, validPowerupIndices.Count);
                     return powerupSpecs[validPowerupIndices[index]];
                 }
@@ -485,7 +487,7 @@ public class GameController : MonoBehaviour
                 if(Utils.RandomBool(probabilities[powerupCount])){
                     var loot = DoChooseLoot();
                     // A spec of type none acts as a rolled drop that yields nothing.
-                    if(loot.type == PowerupType.none){ // last chance
+                    if(loot == null || loot.type == PowerupType.none){ // last chance
                         return null;
                     }
                     lastDrop = loot.type;
@@ -580,8 +582,12 @@ public class GameController : MonoBehaviour
             // Unpauses first so timeScale is restored before leaving the game.
             SetPause(false);
             ClearField(true, false, true, true);
-            // Blocks are left in place here; StartGame clears them.
-            paddle.Destroy();
+            // Blocks are left in place here; StartGame clears them. A pending spawn or game over
+            // is stopped, and during the spawn delay there is no paddle.
+            StopAllCoroutines();
+            if(paddle != null){
+                paddle.Destroy();
+            }
             paddle = null;
             movementEnabled = true;
             gameState = GameState.start;

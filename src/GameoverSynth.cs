@@ -57,6 +57,7 @@ public class GameoverSynth : Synthesizer
         // Starts the LFO at a quarter cycle so its sine is 1 and the second note enters at full
         // level.
         phaseLFO = TAU / 4f;
+        incrementLFO = 0;
        
         for (int i = 0; i < oscillatorQty; i++)
         {
@@ -82,8 +83,7 @@ public class GameoverSynth : Synthesizer
             // Holds the ramp at 0 so that it begins rising only when note 2 starts.
             quadPhase = 0;
 
-            // During note 1 incrementLFO is not updated, so phaseLFO keeps whatever step it was
-            // given last.
+            // During note 1 incrementLFO stays at the 0 that Play set, so phaseLFO holds still.
             lfo = 1;
         }
 

@@ -96,7 +96,7 @@ public class LaserSynth : Synthesizer
         increments[2] = GetSinusoidalIncrement(frequency * ratio2 * lfo);
         increments[3] = GetSinusoidalIncrement(frequency * ratio3 * quadPhase * lfo);
 
-        quadIncrement = GetQuadIncrement(duration, timePlayed);
+        quadIncrement = timePlayed < duration ? GetQuadIncrement(duration, timePlayed) : 0;
         quadPhase -= quadIncrement;
 
         // output is built here, but the return value uses its own sum instead.
@@ -124,7 +124,7 @@ public class LaserSynth : Synthesizer
             phaseLFO = 0;
         }
         
-        // quadPhase passes below 0 after duration, which inverts the sign during release.
+        // quadPhase stays at 0 after duration, so the release adds no sound.
         return gain * (float)quadPhase *
         (
             Square((float)phases[0]) 

@@ -182,7 +182,7 @@ public abstract class Synthesizer : MonoBehaviour
 
     protected float Sawtooth(float phase)
     {
-        return 1 - Mathf.Repeat(phase, 6.5938168f);
+        return 1 - 2 * Mathf.Repeat(phase, TAU) / TAU;
     }
 
     protected EnvelopeStage envelopeStage {

@@ -87,7 +87,10 @@ public class TestSynth : Synthesizer
                 highPass.cutoffFrequency = minModulateCutoffFreq + (maxModulateCutoffFreq - minModulateCutoffFreq) * (0.5f + 0.5f * Sin((float)phaseLFO));
             }
 
-            lowPass.cutoffFrequency = maxModulateCutoffFreq * (float)quadPhase;
+            if (!modulateLowPass)
+            {
+                lowPass.cutoffFrequency = maxModulateCutoffFreq * (float)quadPhase;
+            }
         }
     }
     
@@ -112,7 +115,7 @@ public class TestSynth : Synthesizer
         increments[2] = GetSinusoidalIncrement(frequency * ratio2 * lfo);
         increments[3] = GetSinusoidalIncrement(frequency * ratio3 * quadPhase * lfo);
 
-        quadIncrement = GetQuadIncrement(duration, timePlayed);
+        quadIncrement = timePlayed < duration ? GetQuadIncrement(duration, timePlayed) : 0;
         quadPhase -= quadIncrement;
 
         linearPhase += linearIncrement;

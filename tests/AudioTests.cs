@@ -30,6 +30,15 @@ public class AudioTests
             for (int frame = 0; frame < 200 && Loudness() > 0f; frame++) game.Step("");
             Assert.True(Loudness() == 0f && !Game.Sounding(synth), synth.name + " still sounds");
         }
+
+        var test = synths.OfType<TestSynth>().First();
+        test.modulateLowPass = true;
+        test.Play();
+        for (int frame = 0; frame < 25; frame++)
+        {
+            game.Step("");
+            Assert.InRange(test.GetComponent<AudioLowPassFilter>().cutoffFrequency, test.minModulateCutoffFreq, test.maxModulateCutoffFreq);
+        }
     }
 
     [Fact]

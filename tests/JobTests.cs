@@ -219,6 +219,13 @@ public class JobTests
         Assert.Equal(1f, Time.timeScale);
         Assert.Null(Game.paddle);
         Assert.Empty(Game.balls);
+
+        game.Step("Space");
+        game.Step("Escape");
+        Game.controller.ReturnToStart();
+        game.Step("1.5");
+        Assert.Null(Game.paddle);
+        Assert.Equal(GameState.start, Game.controller.gameState);
     }
 
     [Fact]

@@ -34,6 +34,10 @@ public class RuleTests
         Assert.DoesNotContain(PowerupType.none, drops);
         Assert.All(drops.Zip(drops.Skip(1)), pair => Assert.NotEqual(pair.First, pair.Second));
         Assert.Equal(5, drops.Distinct().Count());
+        var specs = Game.controller.powerupSpecs;
+        Game.controller.powerupSpecs = new List<PowerupSpec> { Game.Spec(PowerupType.life) };
+        Assert.Empty(Drops(game, 50));
+        Game.controller.powerupSpecs = specs;
 
         Game.controller.livesLeft = 1;
         Game.Drop(PowerupType.sticky);

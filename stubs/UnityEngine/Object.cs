@@ -205,6 +205,8 @@ namespace UnityEngine
             }
             return coroutine;
         }
+
+        public void StopAllCoroutines() => coroutines.Clear();
     }
 
     public sealed class Coroutine
