@@ -114,7 +114,7 @@ public class AdditiveSynth : Synthesizer
                 phases[i] = 0;
             }
             
-            output += Sin((float)phases[i]) / Mathf.Pow(i + 1, 1);
+            output += Sin((float)phases[i]) / (i + 1);
         }
 
         // Release begins once duration has passed; the base class then ramps the envelope down

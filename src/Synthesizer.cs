@@ -150,7 +150,7 @@ public abstract class Synthesizer : MonoBehaviour
     {
         // Samples of the derivative of a quadratic that goes from 0 to max over duration; it is
         // 2*max/duration at t=0, falls to 0 at t=duration, and turns negative after that.
-        return ((-2 * max * currentTime / Mathf.Pow(duration, 2)) + 2 * max / duration) * 1 / sampleRate;
+        return ((-2 * max * currentTime / Mathf.Pow(duration, 2)) + 2 * max / duration) / sampleRate;
     }
 
     protected float Sin(float phase)
@@ -171,13 +171,13 @@ public abstract class Synthesizer : MonoBehaviour
     protected float Triangle(float phase)
     {
         // PingPong over 0..2 gives a range of 1 to -1, with a period of 4 radians rather than TAU.
-        return 1 - Mathf.PingPong(phase, 1 * 2);
+        return 1 - Mathf.PingPong(phase, 2);
     }
 
     protected float HalfTriangle(float phase)
     {
         // Spans 0..1 with a period of 2 radians.
-        return Mathf.PingPong(phase, 1 * 1);
+        return Mathf.PingPong(phase, 1);
     }
 
     protected float Sawtooth(float phase)

@@ -131,7 +131,7 @@ public class TestSynth : Synthesizer
                 phases[i] = 0;
             }
             
-            output += Sin((float)phases[i]) / Mathf.Pow(i + 1, 1);
+            output += Sin((float)phases[i]) / (i + 1);
         }
 
         if (timePlayed > duration)
