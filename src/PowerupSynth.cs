@@ -63,12 +63,12 @@ public class PowerupSynth : Synthesizer
     {
         base.BeforeCompute();
         
-        // This is a ratio, not a frequency: target/start. For 440 rising to 880 it is 2, and
+        // Target over start frequency. For 440 rising to 880 it is 2, and
         // linearPhase climbs from 1 to 2.
-        double targetFreq = targetFrequency / frequency;
+        double frequencyRatio = targetFrequency / frequency;
 
         // Divides by frequency, so a frequency of 0 produces infinity.
-        linearIncrement = GetLinearIncrement(riseDuration, (float)targetFreq, 1f);
+        linearIncrement = GetLinearIncrement(riseDuration, (float)frequencyRatio, 1f);
     }
 
     protected override float ComputeSample()
