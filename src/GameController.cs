@@ -120,7 +120,7 @@ public class GameController : MonoBehaviour
             return 1f + (
                 continuousIntensity
                  * (difficulty.maxSpeedModifier - 1f)
-                 / GameController.MAX_INTENSITY
+                 / MAX_INTENSITY
             );
         }
     }

@@ -23,7 +23,7 @@ public class Mover : MonoBehaviour
         // the game speed.
         if(!listenToMovementEnabled || gameController.movementEnabled){
             float velModifier = listenToMovementEnabled? gameController.speedModifier : 1f;
-            rigidBody.MovePosition((Vector2)(transform.position + velocity * Time.deltaTime * velModifier));
+            rigidBody.MovePosition(transform.position + velocity * Time.deltaTime * velModifier);
         }
     }
 }

@@ -125,7 +125,7 @@ public class PaddleController : MonoBehaviour
             ) {
                 movement.y = 0;
             }
-            rigidBody.MovePosition((Vector2)(transform.position + movement));
+            rigidBody.MovePosition(transform.position + movement);
         }
     }
     void Update()
@@ -243,7 +243,7 @@ public class PaddleController : MonoBehaviour
         float angle = ballPercentOfBorder * MAX_BOUNCE_ANGLE;
 
         // rotate -angle around z on vector.up (reflection at 0 deg should be big X)
-        return Utils.Rotate(Vector2.up, angle * -1);
+        return Utils.Rotate(Vector2.up, -angle);
     }
 
     void PlayBounceEffect(Vector2 collisionPoint)
@@ -296,10 +296,7 @@ public class PaddleController : MonoBehaviour
         }
 
         Vector2 startPoint = Vector2.zero;
-        foreach(var balltuple in attachedBalls){
-            BallController ball;
-            Vector2 direction;
-            (ball, direction) = balltuple;
+        foreach(var (ball, direction) in attachedBalls){
             // disconnect from paddle
             Object.Destroy(ball.GetComponent<FixedJoint2D>());
             
